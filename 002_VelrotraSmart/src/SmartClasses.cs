@@ -971,12 +971,12 @@ namespace Velrotra.Smart
         public string Password;
 
         /// <summary>
-        /// Fills every field so no string is left null; with noProxy false a SOCKS proxy is chosen
+        /// Fills every field so no string is left null; with noProxy false a custom proxy is chosen
         /// with an empty address and port 0, to be set later.
         /// </summary>
         public ProxySettings(bool noProxy)
         {
-            Type = noProxy ? ProxyType.NoProxy : ProxyType.Socks;
+            Type = noProxy ? ProxyType.None : ProxyType.Custom;
             Address = "";
             Port = 0;
             Login = "";
