@@ -400,6 +400,13 @@ namespace Velrotra.Smart.WinForms
 
 		private void MDGridView_CellClick(object sender, DataGridViewCellEventArgs e)
 			{
+			// A click on the lowest column-header row offers to sort the rows by that column.
+			if(e.RowIndex == p_View.ColAxis.Rank - 1 && e.ColumnIndex >= p_View.RowAxis.Rank &&
+				e.ColumnIndex - p_View.RowAxis.Rank < p_View.ColAxis.Count)
+				{
+				p_HeaderToSort = p_View.ColAxis[e.ColumnIndex - p_View.RowAxis.Rank];
+				contextMenuSort.Show(Cursor.Position);
+				}
 			}
 
 		private void MDGridView_CellFormatting(object sender, DataGridViewCellFormattingEventArgs e)
@@ -489,6 +496,17 @@ namespace Velrotra.Smart.WinForms
 				{
 				Cursor.Current = Cursors.Default;
 				}
+			}
+		}
+
+	static class RectangleExtensions
+		{
+		/// <summary>
+		/// Takes the padding off each side of the rectangle.
+		/// </summary>
+		public static Rectangle Shrink(this Rectangle rect, Padding padding)
+			{
+			return new Rectangle(rect.X + padding.Left, rect.Y + padding.Top, rect.Width - padding.Horizontal, rect.Height - padding.Vertical);
 			}
 		}
 	}

@@ -461,7 +461,7 @@ namespace Velrotra.Smart.WinForms
                         ISmart service = this.p_ServiceAgent.StartSession();
                         try
                         {
-                            service.LoadReport(this.p_ReportInfo.Id, ref this.p_Report);
+                            service.LoadReport(this.p_ReportInfo.Id, out this.p_Report);
                         }
                         finally
                         {
@@ -532,7 +532,7 @@ namespace Velrotra.Smart.WinForms
                             service = this.p_ServiceAgent.StartSession();
                             if (report == null)
                             {
-                                service.LoadReport(reportInfo.Id, ref report);
+                                service.LoadReport(reportInfo.Id, out report);
                                 // A report that has just been loaded is the stored copy. It holds
                                 // no local edits, so the server can use its own saved version.
                                 reportModified = false;

@@ -20,8 +20,10 @@ namespace Velrotra.Smart.WinForms
 		public const string NoUserName = "Нужно указать имя пользователя";
 		public const string NoProxyAddress = "Должен быть указан адрес прокси сервера";
 		public const string NoProxyPort = "Должен быть указан порт прокси сервера";
+		public const string NoReportTitle = "Нужно указать название отчета";
 		public const string OnlyStaticReports = "Изменение отчётов доступно в полнофункциональной версии";
 		public const string PublicReportTitle = "Отчеты Оринекс";
+		public const string ReportTitleExists = "Отчет с таким названием уже есть";
 		public const string ServiceFault = "Ошибка сервиса СМАРТ";
 		public const string StatusCancelling = "Отмена...";
 		public const string StatusDownloading = "Загрузка...";

@@ -1222,14 +1222,14 @@ namespace Velrotra.Smart.WinForms
         if (hier != null)
           {
           // добавляем иерархию
-          if (hier.HierType == Cube.HierType.Parent)
+          if (hier.HierType == Cube.HierType.ParentChildHierarchy)
             {
             if (!AddHierToAxis(axList, hier))
               return false;
             SetNodeState(sel, NodeState.Checked);
             return true;
             }
-          if (hier.HierType == Cube.HierType.Flat)
+          if (hier.HierType == Cube.HierType.AttrHierarchy)
             {
             foreach (TreeNode nd in sel.Nodes)
               {
@@ -1627,10 +1627,10 @@ namespace Velrotra.Smart.WinForms
         TreeNode dimNode = null;
         // Parent hierarchies sort first because their key starts with the "0" prefix, and then
         // each group is sorted by caption.
-        foreach (Cube.Hierarchy hier in dim.Hierarchies.OrderBy(hier => (hier.HierType == Cube.HierType.Parent ? "0" : "1") + hier.Caption))
+        foreach (Cube.Hierarchy hier in dim.Hierarchies.OrderBy(hier => (hier.HierType == Cube.HierType.ParentChildHierarchy ? "0" : "1") + hier.Caption))
           {
           bool hierInFilters = report.Filters.IndexOf(hier.UniqueName) >= 0;
-          if (hier.HierType == Cube.HierType.Parent)
+          if (hier.HierType == Cube.HierType.ParentChildHierarchy)
             {
             MDReport.AxisAttribute a1 = report.ColAxis.FindAttribute(hier);
             MDReport.AxisAttribute a2 = report.RowAxis.FindAttribute(hier);
