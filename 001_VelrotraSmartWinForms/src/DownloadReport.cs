@@ -45,7 +45,6 @@ namespace Velrotra.Smart.WinForms
 			buttonCancel.SetBounds(273, 66, 75, 23);
 			buttonCancel.Click += new EventHandler(this.buttonCancel_Click);
 			this.Controls.AddRange(new Control[] { labelStatus, progressBar, buttonCancel });
-			this.CancelButton = buttonCancel;
 
 			p_Worker.WorkerReportsProgress = true;
 			p_Worker.WorkerSupportsCancellation = true;

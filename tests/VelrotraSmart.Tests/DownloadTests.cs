@@ -47,6 +47,8 @@ namespace Velrotra.Smart.Tests
 			{
 				var form = Application.OpenForms.OfType<DownloadReport>().Single();
 				form.Invoke((Action)(() => form.buttonCancel.PerformClick()));
+				// The piece is still on its way when Cancel is pressed: the window waits for it.
+				System.Threading.Thread.Sleep(200);
 			};
 			DataSlice data;
 			Assert.False(DownloadReport.Download(null, service, new ReportInfo { Id = 5 }, null, null, out data));
