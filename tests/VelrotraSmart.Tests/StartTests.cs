@@ -46,7 +46,7 @@ namespace Velrotra.Smart.Tests
 		}
 
 		[Fact]
-		public void MainFormIsCreatedWithItsResources()
+		public void MainFormStartsAndItsVersionOpensAboutForm()
 		{
 			using (var form = new MainForm())
 			{
@@ -54,17 +54,12 @@ namespace Velrotra.Smart.Tests
 				var strip = form.Controls.OfType<ToolStripContainer>().Single().BottomToolStripPanel.Controls.OfType<StatusStrip>().Single();
 				Version ver = typeof(MainForm).Assembly.GetName().Version;
 				Assert.Equal(string.Format("Версия {0}.{1}.{2}", ver.Major, ver.Minor, ver.Build), strip.Items[0].Text);
-			}
-		}
 
-		[Fact]
-		public void AboutFormShowsTheVersionAndCloses()
-		{
-			string text = null;
-			Modal.OnShown<AboutForm>(form => { text = form.labelVersion.Text; form.AcceptButton.PerformClick(); });
-			AboutForm.ExecuteDlg(null);
-			Version ver = typeof(AboutForm).Assembly.GetName().Version;
-			Assert.Equal(string.Format("Версия {0}.{1} (для компании Оринекс)", ver.Major, ver.Minor), text);
+				string text = null;
+				Modal.OnShown<AboutForm>(about => { text = about.labelVersion.Text; about.AcceptButton.PerformClick(); });
+				strip.Items[0].PerformClick();
+				Assert.Equal(string.Format("Версия {0}.{1} (для компании Оринекс)", ver.Major, ver.Minor), text);
+			}
 		}
 
 		static object Call(object target, string method, params object[] args)
