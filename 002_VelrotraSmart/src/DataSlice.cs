@@ -213,7 +213,7 @@ namespace Velrotra.Smart
 							c++;
 						}
 					}
-					if (found)
+					if (found && c == tuple.Length)
 						return k;
 				}
 				return -1;

@@ -61,15 +61,17 @@ namespace Velrotra.Smart
 				p_RowSorter.Rebuild(p_DataSlice != null ? p_DataSlice.RowAxis : null);
 			if(cols)
 			{
-				if(p_RowSortByTuple != null)
-					SortRows(DataSlice.ColAxis.IndexOfHeader(p_RowSortByTuple), p_RowSortDescending);
+				int colIndex = p_RowSortByTuple != null && p_DataSlice != null ? p_DataSlice.ColAxis.IndexOfHeader(p_RowSortByTuple) : -1;
+				if(colIndex >= 0)
+					SortRows(colIndex, p_RowSortDescending);
 				else
 					SortRowsDefault();
 			}
 			if(rows)
 			{
-				if(p_ColSortByTuple != null)
-					SortCols(DataSlice.RowAxis.IndexOfHeader(p_ColSortByTuple), p_ColSortDescending);
+				int rowIndex = p_ColSortByTuple != null && p_DataSlice != null ? p_DataSlice.RowAxis.IndexOfHeader(p_ColSortByTuple) : -1;
+				if(rowIndex >= 0)
+					SortCols(rowIndex, p_ColSortDescending);
 				else
 					SortColsDefault();
 			}

@@ -30,15 +30,17 @@ namespace Velrotra.Smart
 
 		public static string CalculateMD5Hash(string input)
 		{
-			MD5 md5 = MD5.Create();
-			byte[] inputBytes = Encoding.Unicode.GetBytes(input);
-			return HashToString(md5.ComputeHash(inputBytes));
+			using(MD5 md5 = MD5.Create())
+			{
+				byte[] inputBytes = Encoding.Unicode.GetBytes(input);
+				return HashToString(md5.ComputeHash(inputBytes));
+			}
 		}
 
 		public static string CalculateMD5Hash(Stream stream)
 		{
-			MD5 md5 = MD5.Create();
-			return HashToString(md5.ComputeHash(stream));
+			using(MD5 md5 = MD5.Create())
+				return HashToString(md5.ComputeHash(stream));
 		}
 	}
 }

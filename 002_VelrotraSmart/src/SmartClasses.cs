@@ -442,7 +442,7 @@ namespace Velrotra.Smart
         /// </summary>
         private HierFilter LoadHierFilter(XmlReader reader)
         {
-            var hierFilter = new HierFilter(reader.GetAttribute("Excluding") == "1");
+            var hierFilter = new HierFilter(reader.GetAttribute("Excluding") == "1", reader.GetAttribute("LevelUName"));
             if (reader.ReadToDescendant("Member"))
             {
                 do
@@ -475,8 +475,11 @@ namespace Velrotra.Smart
             if (reader.IsEmptyElement)
                 return null;
             reader.ReadStartElement();
+            reader.MoveToContent();
             var start = reader.ReadElementContentAsDateTime("StartDate", "");
+            reader.MoveToContent();
             var end = reader.ReadElementContentAsDateTime("EndDate", "");
+            reader.MoveToContent();
             return new PeriodFilter(start, end);
         }
 
@@ -634,6 +637,8 @@ namespace Velrotra.Smart
             // Excluding is always written as "1" or "0", which Load reads back exactly.
             writer.WriteStartElement("Filter");
             writer.WriteAttributeString("Excluding", hierFilter.Excluding ? "1" : "0");
+            if (hierFilter.LevelUName != null)
+                writer.WriteAttributeString("LevelUName", hierFilter.LevelUName);
             foreach (var member in hierFilter.Members)
             {
                 writer.WriteStartElement("Member");

@@ -80,7 +80,7 @@ namespace Velrotra.Smart.Tests
 			report.RowAxis.Add(new MDReport.AxisHierLevel("[Год].[Квартал]", false));
 			report.ColAxis.Add(new MDReport.AxisAttribute("[Товар].[Товар]", true));
 			report.ColAxis.Add(new MDReport.AxisMeasure("[Measures].[Сумма]"));
-			var hier = new HierFilter(false);
+			var hier = new HierFilter(false, "[Регион].[Область]");
 			var child = new HierFilter(true);
 			child.Members.Add("[Регион].[Север].[Мурманск]");
 			hier.Members.Add("[Регион].[Север]", child);
@@ -103,6 +103,7 @@ namespace Velrotra.Smart.Tests
 
 			var hier = (HierFilter)actual.Filters[0].Value;
 			Assert.False(hier.Excluding);
+			Assert.Equal("[Регион].[Область]", hier.LevelUName);
 			Assert.Equal(new[] { "[Регион].[Север]", "[Регион].[Юг]" }, hier.Members.Select(m => m.UniqueName));
 			Assert.True(hier.Members[0].ChildFilter.Excluding);
 			Assert.Equal("[Регион].[Север].[Мурманск]", hier.Members[0].ChildFilter.Members.Single().UniqueName);
@@ -149,6 +150,25 @@ namespace Velrotra.Smart.Tests
 			view.SortRowsDefault();
 			Assert.Equal(new[] { 0, 1, 2, 3, 4 }, RowOrder(view));
 			Assert.Throws<Exception>(() => view.SortRows(4, false));
+
+			// New data keeps the sort by the header's tuple, and falls back to the default order
+			// where that header is gone.
+			view.SortCols(1, false);
+			view.SortRows(0, true);
+			string q1 = Samples.Member("[Год].[2020].[1]", "Квартал 1", "Квартал", 2);
+			var shorter = new DataSlice();
+			shorter.Load(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(Samples.SliceXml().Replace(q1, "<Member Fake=\"1\" LName=\"Квартал\" LNum=\"2\" />"))));
+			view.DataSlice = shorter;
+			Assert.Equal(1, view.ColSortByIndex);
+			Assert.Equal(0, view.RowSortByIndex);
+			var other = new DataSlice();
+			other.LoadMDDataSet(XmlReader.Create(new StringReader(MDDataSet)));
+			view.DataSlice = other;
+			Assert.True(view.RowSortDefault && view.ColSortDefault);
+			Assert.Equal(new[] { 0, 1 }, RowOrder(view));
+			view.SortRows(0, true);
+			view.DataSlice = null;
+			Assert.True(view.RowSortDefault);
 		}
 
 		[Fact]
