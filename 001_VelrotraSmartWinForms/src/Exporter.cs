@@ -57,6 +57,16 @@ namespace Velrotra.Smart.WinForms
 			return columnName + rowNumber;
 		}
 
+		/// <summary>
+		/// A field that holds the separator, a quote or a line break is quoted, its quotes doubled.
+		/// </summary>
+		private static string CsvField(string text)
+		{
+			if (text != null && text.IndexOfAny(new char[] { ';', '"', '\r', '\n' }) >= 0)
+				return '"' + text.Replace("\"", "\"\"") + '"';
+			return text;
+		}
+
 		internal static void ExportToCSV(DataSlice data, System.IO.Stream stream)
 		{
 			// Writes in the system ANSI code page. Each value is followed by ';', so every line
@@ -78,7 +88,7 @@ namespace Velrotra.Smart.WinForms
 						header = data.ColAxis[i];
 						if (IsTotalHeader(header))
 							continue;
-						sw.Write(header[rank].Caption + ";");
+						sw.Write(CsvField(header[rank].Caption) + ";");
 					}
 					sw.Write("\n");
 				}
@@ -89,7 +99,7 @@ namespace Velrotra.Smart.WinForms
 					if (IsTotalHeader(header))
 						continue;
 					for (int rank = 0; rank < data.RowAxis.Rank; rank++)
-						sw.Write(header[rank].Caption + ";");
+						sw.Write(CsvField(header[rank].Caption) + ";");
 					for (int j = 0; j < data.Cells.ColCount; j++)
 					{
 						// Total columns are skipped here just as they are in the header lines, so
@@ -100,7 +110,7 @@ namespace Velrotra.Smart.WinForms
 						// A null value produces an empty field, but the separator is still written
 						// so the columns keep their positions.
 						if (cell.Value != null)
-							sw.Write(cell.Value.ToString());
+							sw.Write(CsvField(cell.Value.ToString()));
 						sw.Write(';');
 					}
 					sw.Write("\n");

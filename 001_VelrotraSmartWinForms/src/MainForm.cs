@@ -742,9 +742,13 @@ namespace Velrotra.Smart.WinForms
             this.statusLogin.Visible = true;
 
             // The list and both link panels are rebuilt from scratch, so entries from an earlier
-            // connection do not remain.
+            // connection do not remain. The old panels are disposed with their links and buttons.
             this.p_ReportList.Clear();
             this.p_ReportList.AddRange(repList);
+            while (this.flowStdReports.Controls.Count > 0)
+                this.flowStdReports.Controls[0].Dispose();
+            while (this.flowUsrReports.Controls.Count > 0)
+                this.flowUsrReports.Controls[0].Dispose();
             this.flowStdReports.Controls.Clear();
             this.flowUsrReports.Controls.Clear();
             foreach (ReportInfo rep in repList)
@@ -837,11 +841,11 @@ namespace Velrotra.Smart.WinForms
             int buttonWidth = button != null ? button.Width : 0;
             int buttonHeight = button != null ? button.Height : 0;
             int linkMaxWidth = panelWidth - buttonWidth - buttonMargin.Width;
+            // The text is measured with the underlined font so the height also fits the link
+            // when it is drawn underlined.
             using (Graphics graph = link.CreateGraphics())
+            using (Font linkFont = new Font(link.Font, FontStyle.Underline))
             {
-                // The text is measured with the underlined font so the height also fits the link
-                // when it is drawn underlined.
-                Font linkFont = new Font(link.Font, FontStyle.Underline);
                 Size textSize;
                 TextFormatFlags textFlags = TextFormatFlags.NoPrefix | TextFormatFlags.WordBreak;
                 // The text wraps within the available width, and the height is unlimited. A long

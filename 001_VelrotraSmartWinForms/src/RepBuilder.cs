@@ -2024,8 +2024,10 @@ namespace Velrotra.Smart.WinForms
         FilterItem item = (FilterItem)listBoxFilters.SelectedItems[i];
         int idx = listBoxFilters.SelectedIndices[i];
         listBoxFilters.Items.RemoveAt(idx);
+        // A filter on a hidden hierarchy has no node in the tree.
         TreeNode hierNode = LocateTreeNode(item.Hierarchy);
-        ClearNodeState(hierNode, NodeState.Filter);
+        if (hierNode != null)
+          ClearNodeState(hierNode, NodeState.Filter);
         }
       }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Windows.Forms;
@@ -67,14 +68,14 @@ namespace Velrotra.Smart.WinForms
 		{
 			string cmdFileName = Path.Combine(GetUpdatePath(update), c_UpdateCmdFile);
 			using(FileStream s = new FileStream(cmdFileName, FileMode.Create, FileAccess.Write))
-			using(StreamWriter w = new StreamWriter(s, Encoding.Default))
+			using(StreamWriter w = new StreamWriter(s, Encoding.GetEncoding(CultureInfo.CurrentCulture.TextInfo.OEMCodePage)))
 			{
 				string appFileName = Process.GetCurrentProcess().MainModule.FileName;
 				w.WriteLine(QuoteForCmdLine(GetSetupFileName(update)));
 				w.Write("cd /d ");
 				w.WriteLine(Path.GetDirectoryName(appFileName));
-				w.Write("start ");
-				w.Write(Path.GetFileName(appFileName));
+				w.Write("start \"\" ");
+				w.Write(QuoteForCmdLine(Path.GetFileName(appFileName)));
 				string[] args = Environment.GetCommandLineArgs();
 				for(int i = 1; i < args.Length; i++)
 				{

@@ -12,21 +12,26 @@ namespace Velrotra.Smart.WinForms
 	 {
 		private static Cursor p_Saved;
 		private static int p_Visible = 0;
+		private bool p_Shown;
 
 		public WaitCursor()
 			{
 			Show();
+			p_Shown = true;
 			}
 
 		public WaitCursor(bool show)
 			{
 			if(show)
 				Show();
+			p_Shown = show;
 			}
 		
 		public void Dispose()
 			{
-			Hide();
+			// Only an instance that showed the cursor hides it.
+			if(p_Shown)
+				Hide();
 			}
 
 		public static void Hide()

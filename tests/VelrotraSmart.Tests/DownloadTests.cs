@@ -1,9 +1,12 @@
 using System;
+using System.ComponentModel;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.ServiceModel;
 using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using Velrotra.Smart.WinForms;
 using Xunit;
@@ -84,6 +87,25 @@ namespace Velrotra.Smart.Tests
 				service.Hash = "00";
 				Assert.False(DownloadUpdate.DownloadFile(service, update, delegate { }));
 				Assert.False(File.Exists(fileName));
+
+				// The command file is read by the console in its OEM code page.
+				var culture = Thread.CurrentThread.CurrentCulture;
+				Thread.CurrentThread.CurrentCulture = new CultureInfo("ru-RU");
+				var install = new UpdateInfo { Version = update.Version, FileName = "Установка 2.exe" };
+				try
+				{
+					UpdateManager.InstallUpdate(install);
+				}
+				catch (Win32Exception)
+				{
+					// No command processor runs it here.
+				}
+				finally
+				{
+					Thread.CurrentThread.CurrentCulture = culture;
+				}
+				string cmdFile = Path.Combine(UpdateManager.GetUpdatePath(update), "runupdate.cmd");
+				Assert.StartsWith("\"" + UpdateManager.GetSetupFileName(install) + "\"" + Environment.NewLine, Encoding.GetEncoding(866).GetString(File.ReadAllBytes(cmdFile)));
 			}
 			finally
 			{

@@ -84,8 +84,11 @@ namespace Velrotra.Smart.Tests
 			var org = new Cube.Hierarchy(new Cube.Dimension(cube) { UniqueName = "[Орг]", Caption = "Организация" })
 				{ UniqueName = "[Орг].[Подчинение]", Caption = "Подчинение", HierType = Cube.HierType.ParentChildHierarchy };
 			new Cube.Level(org) { UniqueName = "[Орг].[Подчинение].[Уровень]", LevelNum = 1 };
+			new Cube.Hierarchy(new Cube.Dimension(cube) { UniqueName = "[Склад]", Caption = "Склад" })
+				{ UniqueName = "[Склад].[Склад]", Caption = "Склад", HierType = Cube.HierType.AttrHierarchy, Hidden = true };
 			var report = new MDReport { CubeName = "Продажи", Title = "Отчет" };
 			report.ColAxis.Add(new MDReport.AxisMeasure("[Measures].[Сумма]"));
+			report.Filters.Add(new MDReport.Filter("[Склад].[Склад]"));
 
 			using (var form = new RepBuilder(new UserInfo()))
 			{
@@ -101,6 +104,11 @@ namespace Velrotra.Smart.Tests
 				var rows = Field<ListBox>(form, "listBoxRows");
 				Assert.True((bool)Call(form, "AddNodeToAxis", orgNode, rows));
 				Assert.True((bool)Call(form, "AddNodeToAxis", attrNode, rows));
+				// A filter on a hidden hierarchy has no node in the tree, and is removed all the same.
+				var filters = Field<ListBox>(form, "listBoxFilters");
+				filters.SelectedIndex = 0;
+				Field<ToolStripMenuItem>(form, "menuItemFilterRemove").PerformClick();
+				Assert.Empty(filters.Items);
 				var filterSet = new FilterValueSet();
 				Call(form, "ModifyReport", report, filterSet);
 			}
@@ -109,6 +117,7 @@ namespace Velrotra.Smart.Tests
 			Assert.IsType<MDReport.AxisHierLevel>(report.RowAxis[1]);
 			Assert.Equal("[Год].[Год].[Год]", report.RowAxis[1].UniqueName);
 			Assert.Equal(2, report.RowAxis.Count);
+			Assert.Empty(report.Filters);
 		}
 	}
 }
