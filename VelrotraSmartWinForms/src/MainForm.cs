@@ -241,7 +241,7 @@ namespace Velrotra.Smart.WinForms
             {
                 return true;
             }
-            switch (MessageBox.Show(this, "Сохранить измененный отчет?", this.Text, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question))
+            switch (MessageBox.Show(this, Messages.UnsavedReport, this.Text, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question))
             {
                 case DialogResult.Yes:
                     return this.SaveReport();
@@ -677,19 +677,19 @@ namespace Velrotra.Smart.WinForms
             // TimeoutException is not a CommunicationException and needs its own check.
             if (err is System.ServiceModel.FaultException)
             {
-                Messages.ShowError(this, err.Message, "Ошибка сервиса СМАРТ");
+                Messages.ShowError(this, err.Message, Messages.ServiceFault);
                 return true;
             }
 
             if (err is System.ServiceModel.CommunicationException)
             {
-                Messages.ShowError(this, "Не удалось подключиться к серверу", "Ошибка соединения");
+                Messages.ShowError(this, Messages.CantConnectToServer, Messages.CommunicationFault);
                 return true;
             }
 
             if (err is System.TimeoutException)
             {
-                Messages.ShowError(this, "Превышено допустимое время ожидания ответа от сервера", "Ошибка соединения");
+                Messages.ShowError(this, Messages.TimeOutExpired, Messages.CommunicationFault);
                 return true;
             }
 
@@ -906,7 +906,7 @@ namespace Velrotra.Smart.WinForms
             // asks for shutdown, the application exits.
             if (this.p_Obsolete)
             {
-                DialogResult dlgRes = MessageBox.Show(this, "Для продолжения работы с программой необходимо установить обновление. Запустить установку?", Application.ProductName, MessageBoxButtons.YesNo, MessageBoxIcon.Question);
+                DialogResult dlgRes = MessageBox.Show(this, Messages.InstallUpdateToContinue, Application.ProductName, MessageBoxButtons.YesNo, MessageBoxIcon.Question);
                 if (dlgRes == DialogResult.Yes && this.CheckProgramUpdate())
                 {
                     Application.Exit();
@@ -1132,12 +1132,12 @@ namespace Velrotra.Smart.WinForms
             {
                 // Access and lock errors are reported and turned into false. Other exceptions
                 // propagate.
-                Messages.ShowError(this, "Файл недоступен для записи.\nВозможно, заблокирован другим приложением");
+                Messages.ShowError(this, Messages.CantWriteFile);
                 return false;
             }
             catch (IOException)
             {
-                Messages.ShowError(this, "Файл недоступен для записи.\nВозможно, заблокирован другим приложением");
+                Messages.ShowError(this, Messages.CantWriteFile);
                 return false;
             }
         }
@@ -1170,7 +1170,7 @@ namespace Velrotra.Smart.WinForms
             this.toolButtonExport.Enabled = this.p_ReportInfo.Id != 0;
             if (staticReports)
             {
-                this.toolButtonEdit.ToolTipText = "Изменение отчётов доступно в полнофункциональной версии";
+                this.toolButtonEdit.ToolTipText = Messages.OnlyStaticReports;
                 this.toolButtonSave.ToolTipText = toolButtonEdit.ToolTipText;
             }
         }

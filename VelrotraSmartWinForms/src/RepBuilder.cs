@@ -2245,7 +2245,7 @@ namespace Velrotra.Smart.WinForms
       {
       if (listBoxMeasures.Items.Count == 0)
         {
-        Messages.ShowError(this, "Добавьте хотя бы один показатель в отчет", this.Text);
+        Messages.ShowError(this, Messages.NoMeasureInReport, this.Text);
         // DialogResult set to None keeps the form open, because the button's DialogResult would
         // otherwise close it with OK.
         DialogResult = DialogResult.None;
