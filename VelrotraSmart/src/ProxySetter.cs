@@ -13,19 +13,13 @@ namespace Velrotra.Smart
 		{
 			if(p_IEProxy == null)
 			{
-				bool lockTaken = false;
-				try
+				lock(p_IEProxyLock)
 				{
-					System.Threading.Monitor.Enter(p_IEProxyLock, ref lockTaken);
 					if(p_IEProxy == null)
 					{
 						p_IEProxy = WebRequest.DefaultWebProxy;
 						p_IEProxy.Credentials = CredentialCache.DefaultCredentials;
 					}
-				}
-				finally
-				{
-					if(lockTaken) System.Threading.Monitor.Exit(p_IEProxyLock);
 				}
 			}
 			if(p_Current.Equals(sett))
