@@ -149,7 +149,7 @@ namespace Velrotra.Smart.WinForms
             ConnectParams newConnParams = ClientConfig.ConnParams;
             // The loop repeats until the user cancels the dialog. A connection counts as good only
             // once the report list loads through it.
-            while (Velrotra.Smart.WinForms.ConnectToService.ExecuteDlg(this, ref newConnParams))
+            while (ConnectToService.ExecuteDlg(this, ref newConnParams))
             {
                 SmartServiceAgent newAgent = new SmartServiceAgent(newConnParams);
                 if (this.LoadReportList(newAgent))
@@ -509,10 +509,6 @@ namespace Velrotra.Smart.WinForms
         /// </returns>
         private bool ExecReport(ReportInfo reportInfo, bool reportModified, ref Cube reportCube, ref MDReport report, ref FilterValueSet filterSet, out DataSlice data)
         {
-            MDReport.Filter filter;
-            Cube.Hierarchy unlistHier;
-            FilterValue hierFilter;
-            int i;
             // Data stays null whenever the method returns false.
             data = null;
 
@@ -554,10 +550,10 @@ namespace Velrotra.Smart.WinForms
                     }
                     // Ask-always filters get a value before each run. Filters whose hierarchy is
                     // missing from the cube are skipped.
-                    for (i = 0; i < report.Filters.Count; i++)
+                    for (int i = 0; i < report.Filters.Count; i++)
                     {
-                        filter = report.Filters[i];
-                        unlistHier = reportCube.FindHierarchy(filter.HierUniqueName);
+                        MDReport.Filter filter = report.Filters[i];
+                        Cube.Hierarchy unlistHier = reportCube.FindHierarchy(filter.HierUniqueName);
                         // вывод отсутствующих в отчете фильтров
                         if (unlistHier != null && filter.AskAlways)
                         {
@@ -575,14 +571,14 @@ namespace Velrotra.Smart.WinForms
                                     service = null;
                                     this.p_ServiceAgent.EndSession();
                                 }
-                                hierFilter = filter.Value;
+                                FilterValue filterValue = filter.Value;
                                 // Cancelling any ask-always filter cancels the whole run, and no
                                 // data is returned.
-                                if (!FilterEditors.ExecuteDlg(this, this.p_ServiceAgent, unlistHier, ref hierFilter, this.UserInfo))
+                                if (!FilterEditors.ExecuteDlg(this, this.p_ServiceAgent, unlistHier, ref filterValue, this.UserInfo))
                                 {
                                     return false;
                                 }
-                                filterSet.Add(unlistHier.UniqueName, hierFilter);
+                                filterSet.Add(unlistHier.UniqueName, filterValue);
                             }
                         }
                         // Values for filters that are no longer ask-always are dropped. After
@@ -675,19 +671,19 @@ namespace Velrotra.Smart.WinForms
             // The order of these checks matters. FaultException derives from
             // CommunicationException, so it must be tested first to show the server's own message.
             // TimeoutException is not a CommunicationException and needs its own check.
-            if (err is System.ServiceModel.FaultException)
+            if (err is FaultException)
             {
                 Messages.ShowError(this, err.Message, Messages.ServiceFault);
                 return true;
             }
 
-            if (err is System.ServiceModel.CommunicationException)
+            if (err is CommunicationException)
             {
                 Messages.ShowError(this, Messages.CantConnectToServer, Messages.CommunicationFault);
                 return true;
             }
 
-            if (err is System.TimeoutException)
+            if (err is TimeoutException)
             {
                 Messages.ShowError(this, Messages.TimeOutExpired, Messages.CommunicationFault);
                 return true;
@@ -791,7 +787,7 @@ namespace Velrotra.Smart.WinForms
             // The form starts in the no-report state.
             this.p_ReportInfo.Id = 0;
             this.UpdateButtons();
-            this.p_ServiceAgent = new SmartServiceAgent(Velrotra.Smart.WinForms.ClientConfig.ConnParams);
+            this.p_ServiceAgent = new SmartServiceAgent(ClientConfig.ConnParams);
             // Connecting is deferred to the timer so the main form is on screen before any
             // connection or update dialog appears.
             this.timerConnect.Enabled = true;
