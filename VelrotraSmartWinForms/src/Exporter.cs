@@ -49,7 +49,7 @@ namespace Velrotra.Smart.WinForms
 			while (columnNumber > 0)
 			{
 				int m = (columnNumber - 1) % 26;
-				columnName = Convert.ToChar((int) 'A' + m) + columnName;
+				columnName = Convert.ToChar('A' + m) + columnName;
 				// Subtracting m before dividing makes Z map to 26 rather than carrying into the
 				// next letter.
 				columnNumber = (columnNumber - m)/26;
@@ -188,11 +188,9 @@ namespace Velrotra.Smart.WinForms
 
 		internal static void ExportToXLS(DataSlice data, string[] colTitles, string[] rowTitles, bool excel2003)
 		{
-			// These names are swapped relative to the sheet. Slice rows run down sheet rows, so
-			// MAX_COL_COUNT limits slice rows (65536 sheet rows), and MAX_ROW_COUNT limits slice
-			// columns (256 sheet columns).
-			int MAX_COL_COUNT = 65536;
-			int MAX_ROW_COUNT = 256;
+			// Slice rows run down sheet rows and slice columns across sheet columns.
+			int maxSheetRows = 65536;
+			int maxSheetCols = 256;
 
 			Excel.Application excelApp = new Excel.Application();
 			excelApp.SheetsInNewWorkbook = 1;
@@ -200,17 +198,16 @@ namespace Velrotra.Smart.WinForms
 			{
 				Excel.Workbook newWorkbook = excelApp.Workbooks.Add(Type.Missing);
 				Excel.Worksheet sheet1 = (Excel.Worksheet) newWorkbook.Sheets[1];
-				string[] lines;
-				int version;
 				if (!excel2003)
 				{
-					lines = excelApp.Version.Split('.');
+					string[] versionParts = excelApp.Version.Split('.');
+					int version;
 					// The larger grid of 1048576 rows by 16384 columns is used only from version
 					// 12 on, and only when the workbook is not in compatibility mode.
-					if (int.TryParse(lines[0], out version) && version >= 12 && !newWorkbook.Excel8CompatibilityMode)
+					if (int.TryParse(versionParts[0], out version) && version >= 12 && !newWorkbook.Excel8CompatibilityMode)
 					{
-						MAX_COL_COUNT = 1048576;
-						MAX_ROW_COUNT = 16384;
+						maxSheetRows = 1048576;
+						maxSheetCols = 16384;
 					}
 				}
 
@@ -228,29 +225,30 @@ namespace Velrotra.Smart.WinForms
 					if (!IsTotalHeader(data.RowAxis[i]))
 						rowIndexes[totalRowCount++] = i;
 
-				int firstColumn = data.ColAxis.Rank;
-				int firstRow = data.RowAxis.Rank;
+				// Column headers take the top sheet rows and row headers the left sheet columns.
+				int headerRows = data.ColAxis.Rank;
+				int headerCols = data.RowAxis.Rank;
 				// The header levels take space on every sheet, so the room left for data shrinks
 				// by the axis ranks.
-				MAX_COL_COUNT -= firstColumn;
-				MAX_ROW_COUNT -= firstRow;
+				maxSheetRows -= headerRows;
+				maxSheetCols -= headerCols;
 
 				// Splits the data into blocks of at most cc slice rows by tc slice columns. Each
 				// block goes on its own sheet, added after the previous one, and every block after
 				// the first gets a new sheet.
 				for (int j = 0; j < totalRowCount; )
 				{
-					int cc = (totalRowCount - j) > MAX_COL_COUNT ? MAX_COL_COUNT : (totalRowCount - j);
+					int cc = (totalRowCount - j) > maxSheetRows ? maxSheetRows : (totalRowCount - j);
 					for (int i = 0; i < totalColCount; )
 					{
 						if ((j > 0) || (i > 0))
 							sheet1 = (Excel.Worksheet)newWorkbook.Sheets.Add(Type.Missing, sheet1, 1, Excel.XlSheetType.xlWorksheet);
 
-						PrintTitles(sheet1, colTitles, rowTitles, firstColumn, firstRow);
+						PrintTitles(sheet1, colTitles, rowTitles, headerRows, headerCols);
 
-						int tc = (totalColCount - i) > MAX_ROW_COUNT ? MAX_ROW_COUNT : (totalColCount - i);
-						PrintColHeaders(sheet1, data.ColAxis, colIndexes, i, tc, firstRow);
-						PrintRowHeaders(sheet1, data.RowAxis, rowIndexes, j, cc, firstColumn);
+						int tc = (totalColCount - i) > maxSheetCols ? maxSheetCols : (totalColCount - i);
+						PrintColHeaders(sheet1, data.ColAxis, colIndexes, i, tc, headerCols);
+						PrintRowHeaders(sheet1, data.RowAxis, rowIndexes, j, cc, headerRows);
 
 						for (int k = 0; k < tc; )
 						{
@@ -274,10 +272,10 @@ namespace Velrotra.Smart.WinForms
 									}
 								}
 								// The first argument is the sheet column. Slice columns start
-								// after the firstRow row-header columns, and slice rows start
-								// below the firstColumn column-header rows.
-								var ace1 = ExcelCellName(firstRow + k + 1, firstColumn + l + 1);
-								var ace2 = ExcelCellName(firstRow + k + dx1, firstColumn + l + dy);
+								// after the headerCols row-header columns, and slice rows start
+								// below the headerRows column-header rows.
+								var ace1 = ExcelCellName(headerCols + k + 1, headerRows + l + 1);
+								var ace2 = ExcelCellName(headerCols + k + dx1, headerRows + l + dy);
 								Excel.Range range = sheet1.Range[ace1, ace2];
 								range.Value2 = values;
 								l += dy;
@@ -288,19 +286,19 @@ namespace Velrotra.Smart.WinForms
 
 						// A separate corner block exists only when both axes have more than one
 						// level.
-						if (firstRow > 1 && firstColumn > 1)
+						if (headerCols > 1 && headerRows > 1)
 						{
 							var ace1 = ExcelCellName(1, 1);
-							var ace2 = ExcelCellName(firstRow - 1, firstColumn - 1);
+							var ace2 = ExcelCellName(headerCols - 1, headerRows - 1);
 							FormatExcelCells(sheet1.Range[ace1, ace2], ExcelArea.Corner);
 						}
-						FormatExcelCells(sheet1.Range[ExcelCellName(1, firstColumn), ExcelCellName(firstRow, firstColumn)], ExcelArea.RowTitles);
-						if (firstColumn > 1)
-							FormatExcelCells(sheet1.Range[ExcelCellName(firstRow, 1), ExcelCellName(firstRow, firstColumn - 1)], ExcelArea.ColTitles);
-						FormatExcelCells(sheet1.Range[ExcelCellName(firstRow + 1, 1), ExcelCellName(firstRow + tc, firstColumn)], ExcelArea.ColHeaders);
-						FormatExcelCells(sheet1.Range[ExcelCellName(1, firstColumn), ExcelCellName(firstRow, firstColumn + cc)], ExcelArea.RowHeaders);
-						FormatExcelCells(sheet1.Range[ExcelCellName(firstRow + 1, firstColumn + 1), ExcelCellName(firstRow + tc, firstColumn + cc)], ExcelArea.Data);
-						Excel.Range range0 = sheet1.Range[ExcelCellName(1, 1), ExcelCellName(firstRow + tc, 1)];
+						FormatExcelCells(sheet1.Range[ExcelCellName(1, headerRows), ExcelCellName(headerCols, headerRows)], ExcelArea.RowTitles);
+						if (headerRows > 1)
+							FormatExcelCells(sheet1.Range[ExcelCellName(headerCols, 1), ExcelCellName(headerCols, headerRows - 1)], ExcelArea.ColTitles);
+						FormatExcelCells(sheet1.Range[ExcelCellName(headerCols + 1, 1), ExcelCellName(headerCols + tc, headerRows)], ExcelArea.ColHeaders);
+						FormatExcelCells(sheet1.Range[ExcelCellName(1, headerRows), ExcelCellName(headerCols, headerRows + cc)], ExcelArea.RowHeaders);
+						FormatExcelCells(sheet1.Range[ExcelCellName(headerCols + 1, headerRows + 1), ExcelCellName(headerCols + tc, headerRows + cc)], ExcelArea.Data);
+						Excel.Range range0 = sheet1.Range[ExcelCellName(1, 1), ExcelCellName(headerCols + tc, 1)];
 						range0.Columns.EntireColumn.AutoFit();
 						i += tc;
 					}
