@@ -1606,16 +1606,16 @@ namespace Velrotra.Smart.WinForms
       TreeNode measuresNode = null;
       foreach (Cube.Measure measure in p_Cube.Measures.OrderBy(msr => msr.Caption))
         {
-        MDReport.AxisMeasure m1 = report.ColAxis.FindMeasure(measure);
-        MDReport.AxisMeasure m2 = report.RowAxis.FindMeasure(measure);
-        if (!measure.Hidden || m1 != null || m2 != null)
+        MDReport.AxisMeasure colMeasure = report.ColAxis.FindMeasure(measure);
+        MDReport.AxisMeasure rowMeasure = report.RowAxis.FindMeasure(measure);
+        if (!measure.Hidden || colMeasure != null || rowMeasure != null)
           {
           if (measuresNode == null)
             measuresNode = CreateMeasuresNode();
           TreeNode node = CreateTreeNode(measuresNode.Nodes, measure);
           node.ImageKey = "value";
           node.SelectedImageKey = "value";
-          if (m1 != null || m2 != null)
+          if (colMeasure != null || rowMeasure != null)
             SetNodeState(node, NodeState.Checked);
           }
         }
@@ -1632,18 +1632,18 @@ namespace Velrotra.Smart.WinForms
           bool hierInFilters = report.Filters.IndexOf(hier.UniqueName) >= 0;
           if (hier.HierType == Cube.HierType.ParentChildHierarchy)
             {
-            MDReport.AxisAttribute a1 = report.ColAxis.FindAttribute(hier);
-            MDReport.AxisAttribute a2 = report.RowAxis.FindAttribute(hier);
+            MDReport.AxisAttribute colAttr = report.ColAxis.FindAttribute(hier);
+            MDReport.AxisAttribute rowAttr = report.RowAxis.FindAttribute(hier);
             // A hidden hierarchy, or one in a hidden dimension, is still shown when the report
             // already uses it, so it can be removed from the report.
-            if (!hier.Hidden && !dim.Hidden || a1 != null || a2 != null)
+            if (!hier.Hidden && !dim.Hidden || colAttr != null || rowAttr != null)
               {
               if (dimNode == null)
                 dimNode = CreateTreeNode(treeViewCube.Nodes, dim);
               TreeNode hierNode = CreateTreeNode(dimNode.Nodes, hier);
               hierNode.ImageKey = "field";
               hierNode.SelectedImageKey = "field";
-              if (a1 != null || a2 != null)
+              if (colAttr != null || rowAttr != null)
                 SetNodeState(hierNode, NodeState.Checked);
               if (hierInFilters)
                 SetNodeState(hierNode, NodeState.Filter);
@@ -1655,10 +1655,10 @@ namespace Velrotra.Smart.WinForms
             bool hierInRepFlag = false;
             foreach (Cube.Level level in hier.Levels)
               {
-              MDReport.AxisHierLevel l1 = report.ColAxis.FindLevel(level);
-              MDReport.AxisHierLevel l2 = report.RowAxis.FindLevel(level);
+              MDReport.AxisHierLevel colLevel = report.ColAxis.FindLevel(level);
+              MDReport.AxisHierLevel rowLevel = report.RowAxis.FindLevel(level);
               // The "all" level is never shown as a node.
-              if (!level.LevelAll && (!hier.Hidden && !dim.Hidden || l1 != null || l2 != null))
+              if (!level.LevelAll && (!hier.Hidden && !dim.Hidden || colLevel != null || rowLevel != null))
                 {
                 if (hierNode == null)
                   {
@@ -1669,7 +1669,7 @@ namespace Velrotra.Smart.WinForms
                 TreeNode levelNode = CreateTreeNode(hierNode.Nodes, level);
                 levelNode.ImageKey = "field";
                 levelNode.SelectedImageKey = "field";
-                if (l1 != null || l2 != null)
+                if (colLevel != null || rowLevel != null)
                   {
                   SetNodeState(levelNode, NodeState.Checked);
                   hierInRepFlag = true;
@@ -2693,8 +2693,7 @@ namespace Velrotra.Smart.WinForms
       {
       // Tree nodes are checked before lists, so a tree node drop never falls through to the list
       // branch.
-      TreeNode node;
-      node = (TreeNode)e.Data.GetData(typeof(TreeNode));
+      TreeNode node = (TreeNode)e.Data.GetData(typeof(TreeNode));
       if (node != null)
         {
         AddNodeToFilter(node);
@@ -2723,8 +2722,7 @@ namespace Velrotra.Smart.WinForms
     /// <summary>
     /// Обработка перетаскиваемого объекта
     /// </summary>
-    private void listBoxMeasures_DragDrop
-      (object sender, DragEventArgs e)
+    private void listBoxMeasures_DragDrop(object sender, DragEventArgs e)
       {
       TreeNode node = e.Data.GetData(typeof(TreeNode)) as TreeNode;
       AddNodeToMeasures(node);
@@ -2747,11 +2745,11 @@ namespace Velrotra.Smart.WinForms
       if (e.Data.GetDataPresent(typeof(ListBox)))
         {
         ListBox axList = (ListBox)sender; 
-        ListBox axList1 = (ListBox)e.Data.GetData(typeof(ListBox));
+        ListBox sourceList = (ListBox)e.Data.GetData(typeof(ListBox));
         // Dropping an axis list onto itself is refused. Items can only move between rows and
         // columns.
-        if (axList != axList1)
-          if (axList1 == listBoxRows || axList1 == listBoxCols)
+        if (axList != sourceList)
+          if (sourceList == listBoxRows || sourceList == listBoxCols)
             e.Effect = DragDropEffects.Move;
         }
       }
@@ -2768,9 +2766,9 @@ namespace Velrotra.Smart.WinForms
         AddNodeToAxis(node, axList);
         return;
         }
-      ListBox axisList1 = (ListBox)e.Data.GetData(typeof(ListBox));
-      if (axisList1 != null)
-        MoveAxisItemsTo(axisList1, axList);
+      ListBox sourceList = (ListBox)e.Data.GetData(typeof(ListBox));
+      if (sourceList != null)
+        MoveAxisItemsTo(sourceList, axList);
       }
 
     #region Классы-обертки для хранения элементов списков
