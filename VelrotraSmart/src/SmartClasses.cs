@@ -496,8 +496,8 @@ namespace Velrotra.Smart
                 {
                     string uName = reader.GetAttribute("UName");
                     bool askAlways = reader.GetAttribute("AskAlways") == "1";
-                    var i = new Filter(uName);
-                    i.AskAlways = askAlways;
+                    var filter = new Filter(uName);
+                    filter.AskAlways = askAlways;
                     // An empty Hierarchy element yields a filter with no value, matching a saved
                     // filter whose Value was null.
                     if (!reader.IsEmptyElement)
@@ -511,19 +511,19 @@ namespace Velrotra.Smart
                             switch (reader.Name)
                             {
                                 case "Filter":
-                                    i.Value = LoadHierFilter(reader);
+                                    filter.Value = LoadHierFilter(reader);
                                     // Moves past the filter element's end tag so the skip loop
                                     // starts at the next sibling.
                                     reader.Read();
                                     break;
                                 case "PeriodFilter":
-                                    i.Value = LoadPeriodFilter(reader);
+                                    filter.Value = LoadPeriodFilter(reader);
                                     reader.Read();
                                     break;
                                 case "DateFilter":
                                     // ReadElementContentAsDateTime already consumes the whole
                                     // element, so no extra Read follows.
-                                    i.Value = new DateFilter(reader.ReadElementContentAsDateTime());
+                                    filter.Value = new DateFilter(reader.ReadElementContentAsDateTime());
                                     break;
                             }
                             reader.MoveToContent();
@@ -534,7 +534,7 @@ namespace Velrotra.Smart
                             }
                         }
                     }
-                    Filters.Add(i);
+                    Filters.Add(filter);
                 }
                 while (reader.ReadToNextSibling("Hierarchy"));
             }
@@ -960,11 +960,11 @@ namespace Velrotra.Smart
 
 
 
-    #region Report Preview
+    #region Connection Settings
 
     /*===========================================================================
      *
-     *  Report Preview 
+     *  Connection Settings
      *
      *===========================================================================*/
     public struct ProxySettings
@@ -1022,5 +1022,5 @@ namespace Velrotra.Smart
             ProxySett = proxySett;
         }
     }
-    #endregion Report Preview
+    #endregion Connection Settings
 }
