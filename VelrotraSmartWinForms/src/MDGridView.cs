@@ -227,7 +227,7 @@ namespace Velrotra.Smart.WinForms
 			{
 			int dirSign = descending ? 1 : -1;
 			int x, y;
-			using(Pen horArrPen = new Pen(Color.FromKnownColor(KnownColor.ControlDarkDark)))
+			using(Pen arrowPen = new Pen(Color.FromKnownColor(KnownColor.ControlDarkDark)))
 				{
 				if(horizontal)
 					{
@@ -236,11 +236,11 @@ namespace Velrotra.Smart.WinForms
 					x = rect.Right - (descending ? 8 : 3);
 					y = rect.Top + rect.Height / 2;
 					rect.Width -= 5 + 3;
-					graphics.DrawLine(horArrPen, x, y, x + dirSign, y);
+					graphics.DrawLine(arrowPen, x, y, x + dirSign, y);
 					x += dirSign;
 					for(int i = 1; i < 5; i++)
 						{
-						graphics.DrawLine(horArrPen, x, y - i, x, y + i);
+						graphics.DrawLine(arrowPen, x, y - i, x, y + i);
 						x += dirSign;
 						}
 					}
@@ -249,11 +249,11 @@ namespace Velrotra.Smart.WinForms
 					x = rect.Right - 7;
 					y = rect.Top + rect.Height / 2 - dirSign * 2;
 					rect.Width -= 9 + 2;
-					graphics.DrawLine(horArrPen, x, y, x, y + dirSign);
+					graphics.DrawLine(arrowPen, x, y, x, y + dirSign);
 					y += dirSign;
 					for(int i = 1; i < 5; i++)
 						{
-						graphics.DrawLine(horArrPen, x - i, y, x + i, y);
+						graphics.DrawLine(arrowPen, x - i, y, x + i, y);
 						y += dirSign;
 						}
 					}
